@@ -25,4 +25,5 @@ using System.Runtime.InteropServices;
 //
 [assembly: AssemblyVersion("1.0.19.0")]
 [assembly: AssemblyFileVersion("1.0.19.0")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GA58.Tests")]
 [assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.norremex.example/winfx/2016/xaml/presentation", "Norremex.GA58")]

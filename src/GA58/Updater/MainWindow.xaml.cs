@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Controls;
@@ -16,7 +15,6 @@ using Norremex.GA58.Updater.Properties;
 using Norremex.GA58.Struct;
 using Norremex.Communication;
 using Norremex.Converters;
-using Norremex.LogMgr;
 
 namespace Norremex.GA58.Updater
 {
@@ -193,7 +191,7 @@ namespace Norremex.GA58.Updater
         }
 
         /// <summary>
-        /// In Startup mode the device is reset toward Application. Only a false reset result
+        /// In BootLoader mode the device is reset toward Application. Only a false reset result
         /// accepts it, and FwVersion then becomes 0.0.0. Null and true both reject it.
         /// </summary>
         public bool InformationVerify()
@@ -201,7 +199,7 @@ namespace Norremex.GA58.Updater
             //Check Firmware started and read flag byte
             BootState mode = Global.commProcess.AskBootState();
 
-            if (mode == BootState.Startup)
+            if (mode == BootState.BootLoader)
             {
                 bool? resetResult = Global.commProcess.SendReset(BootState.Application);
 
