@@ -57,6 +57,9 @@ namespace Norremex.GA58.Updater
             Global.setBinding(btnUpdate, UIElement.IsEnabledProperty, Global.UpdateInfo, "UpdateState", BindingMode.OneWay, new TransformConverter(UpdateState.Ready, true, false));
             Global.setBinding(btnUpdateSuccess, UIElement.VisibilityProperty, Global.UpdateInfo, "UpdateState", BindingMode.OneWay, new TransformConverter(UpdateState.Success, Visibility.Visible, Visibility.Collapsed));
             Global.setBinding(btnUpdateFailed, UIElement.VisibilityProperty, Global.UpdateInfo, "UpdateState", BindingMode.OneWay, new TransformConverter(UpdateState.Failed, Visibility.Visible, Visibility.Collapsed));
+            Global.setBinding(state, ContentControl.ContentProperty, Global.UpdateInfo, "StateText", BindingMode.OneWay);
+
+            Global.CulturesHelper = new Languages.CulturesHelper();
 
             //***********************
 
