@@ -40,7 +40,7 @@ namespace Norremex
                 {
                     Console.Write(msg);
                 }
-                Console.ForegroundColor = ConsoleColor.Black;
+                Console.ResetColor();
             }
         }
 

@@ -247,11 +247,13 @@ namespace Norremex.GA58.Updater
                 return;
             }
 
+            if (comm != null) comm.Close();
             comm = new Communicator(sDevice[0].PortName, new Communicator.CommunicatorDelegateDefine(loseConnected), new System.Management.EventArrivedEventHandler(DeviceRemove));
 
             if (!comm.Open())
             {
                 Log.ToConsole(LogMsgType.Error, "有裝置卻無法開啟 COM Port");
+                ConnState = false;
                 return;
             }
 
@@ -318,11 +320,22 @@ namespace Norremex.GA58.Updater
             //***** Update Procedure *****
             Global.commProcess.CheckUpdateKey(1, new byte[32]);
 
-            if (!Global.commProcess.SetBinarySize(length)) return;
+            if (!Global.commProcess.SetBinarySize(length))
+            {
+                Global.UpdateInfo.UpdateState = UpdateState.Failed;
+                Global.UpdateInfo.StateText = "Update Failed";
+                return;
+            }
             Global.UpdateInfo.StatePercent = 10;
 
             // The device chooses the chunk size for each SendBinary call.
             Int16 sendLen = Global.commProcess.AskPacketSize();
+            if (sendLen <= 0)
+            {
+                Global.UpdateInfo.UpdateState = UpdateState.Failed;
+                Global.UpdateInfo.StateText = "Update Failed";
+                return;
+            }
 
             Log.LogState = false;
             byte[] bin = new byte[sendLen];
@@ -388,6 +401,8 @@ namespace Norremex.GA58.Updater
         public void DeviceRemove(object sender, System.Management.EventArrivedEventArgs e)
         {
             Log.ToConsole(LogMsgType.Warning, "偵測到拔除裝置...");
+            // The update resets the device itself and reconnects on its own thread.
+            if (Global.UpdateInfo.UpdateState == UpdateState.Updating) return;
             loseConnected();
         }
 

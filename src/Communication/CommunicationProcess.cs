@@ -70,6 +70,7 @@ namespace Norremex.Communication
             if (norremex_data.Length != 1)
             {
                 Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.Jupiter.JM1.CommunicationProcess.CheckUpdateKey");
+                return false;
             }
             if (norremex_data[0] == 0)
             {
@@ -82,9 +83,11 @@ namespace Norremex.Communication
         public bool SetBinarySize(int size)
         {
             byte[] norremex_data = comm.CMD(Command.SetBirarySize, BitConverter.GetBytes(size));
+            if (norremex_data == null) return false;
             if (norremex_data.Length != 1)
             {
                 Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.GA58.CommunicationProcess.AskPacketSize");
+                return false;
             }
             if (norremex_data[0] == (byte)Response.Accept)
             {
@@ -97,9 +100,11 @@ namespace Norremex.Communication
         public short AskPacketSize()
         {
             byte[] norremex_data= comm.CMD(Command.AskPacketSize);
+            if (norremex_data == null) return 0;
             if (norremex_data.Length != 2)
             {
                 Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.GA58.CommunicationProcess.AskPacketSize");
+                return 0;
             }
             return BitConverter.ToInt16(norremex_data, 0);
         }
@@ -111,9 +116,11 @@ namespace Norremex.Communication
             for (int i = 0; i < 3; i++)
             {
                 byte[] norremex_data = comm.CMD(Command.SendBirary, tdata, offset, count);
+                if (norremex_data == null) return false;
                 if (norremex_data.Length != 1)
                 {
                     Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.GA58.CommunicationProcess.SendBinary");
+                    continue;
                 }
                 if (norremex_data[0] == (byte)Response.Accept)
                 {
@@ -125,7 +132,7 @@ namespace Norremex.Communication
             }
             catch(CommunicateException)
             {
-                this.DelegateObj();
+                this.DelegateObj?.Invoke();
             }
             return false;
         }
@@ -196,6 +203,7 @@ namespace Norremex.Communication
             byte[] norremex_SourceDateLength = BitConverter.GetBytes(SourceDate.Length);
 
             byte[] norremex_HashSourceDate = new byte[SourceDate.Length + 1];
+            Array.Copy(SourceDate, norremex_HashSourceDate, SourceDate.Length);
             norremex_HashSourceDate[norremex_HashSourceDate.Length - 1] = (byte)70;
 
             System.Security.Cryptography.SHA1 norremex_sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider();
@@ -221,6 +229,7 @@ namespace Norremex.Communication
             Array.Copy(EncryptedData, norremex_Data.Length + 4, norremex_HashValue, 0, norremex_HashValue.Length);
             
             byte[] norremex_HashData = new byte[norremex_Data.Length + 1];
+            Array.Copy(norremex_Data, norremex_HashData, norremex_Data.Length);
             norremex_HashData[norremex_HashData.Length - 1] = (byte)70;
             
             System.Security.Cryptography.SHA1 norremex_sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider();
@@ -259,6 +268,7 @@ namespace Norremex.Communication
             if (norremex_data.Length != 1)
             {
                 Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.GA58.CommunicationProcess.UpdateParameters");
+                return false;
             }
             if (norremex_data[0] == (byte)Response.Accept)
             {
@@ -298,7 +308,7 @@ namespace Norremex.Communication
             byte[] norremex_data = Decode(EncryptedData);
             if (norremex_data == null) return false;
             byte[] norremex_result = comm.CMD(Command.UpdateParameters, norremex_data);
-            if(norremex_result.Length != 0) return false;
+            if (norremex_result == null || norremex_result.Length != 1 || norremex_result[0] != (byte)Response.Accept) return false;
             return AskAllParamData();
         }
 

@@ -74,6 +74,8 @@ namespace Norremex.Communication
                 }
             }
 
+            Objs.Dispose();
+            ObjSearch.Dispose();
             return serialDevices.ToArray();
         }
 

@@ -79,7 +79,7 @@ namespace Norremex.Languages
                         string uriString = string.Format("{0}\\{1}.{2}.xml", _languageFolder, _resourcePrefix, name);
                         // The stream is opened only to test that the file exists. A missing
                         // resource throws IOException, and that language is left out.
-                        Application.GetResourceStream(new Uri(uriString, UriKind.Relative));
+                        Application.GetResourceStream(new Uri(uriString, UriKind.Relative)).Stream.Dispose();
                         Log.ToConsole(LogMsgType.Normal, "找到 " + name);
                         _supportedLanguages.Add(LanguageInfo.GetLanguageInfo(name));
                         _isFoundInstalledLanguage = true;
@@ -111,10 +111,10 @@ namespace Norremex.Languages
                     if (_supportedLanguages.Contains(languageInfo))
                     {
                         this.SelectedLanguage = languageInfo;
+                        // Saved here so the next start reads the same choice back.
+                        Norremex.GA58.Updater.Properties.Settings.Default.DefaultLanguage = this.SelectedLanguage.Name;
+                        Norremex.GA58.Updater.Properties.Settings.Default.Save();
                     }
-                    // Saved here so the next start reads the same choice back.
-                    Norremex.GA58.Updater.Properties.Settings.Default.DefaultLanguage = this.SelectedLanguage.Name;
-                    Norremex.GA58.Updater.Properties.Settings.Default.Save();
                 }
             }
         }
@@ -136,9 +136,8 @@ namespace Norremex.Languages
                     XmlDocument document = new XmlDocument();
                     // The document is parsed fully before Document is replaced. A load failure
                     // therefore keeps the current language and skips saving the setting.
-                    document.Load(stream);
+                    using (stream) document.Load(stream);
                     LanguageProvider.Document = document;
-                    stream.Dispose();
                     Norremex.GA58.Updater.Properties.Settings.Default.DefaultLanguage = info.Name;
                     Norremex.GA58.Updater.Properties.Settings.Default.Save();
                     // Makes the bindings re-read the newly loaded document.

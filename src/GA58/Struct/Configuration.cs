@@ -15,7 +15,7 @@ namespace Norremex.GA58.Struct
         /// Lock-free add and remove. If another thread swapped _handler between the read and the
         /// exchange, the combine is redone against the new list.
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged { add { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler; do { newHandler = (PropertyChangedEventHandler)System.Delegate.Combine(handler, value); } while (Interlocked.CompareExchange(ref _handler, newHandler, handler) != handler); } remove { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler; do { newHandler = (PropertyChangedEventHandler)System.Delegate.Remove(handler, value); } while (Interlocked.CompareExchange(ref _handler, newHandler, handler) != handler); } }
+        public event PropertyChangedEventHandler PropertyChanged { add { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler, seen; do { seen = handler; newHandler = (PropertyChangedEventHandler)System.Delegate.Combine(seen, value); } while ((handler = Interlocked.CompareExchange(ref _handler, newHandler, seen)) != seen); } remove { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler, seen; do { seen = handler; newHandler = (PropertyChangedEventHandler)System.Delegate.Remove(seen, value); } while ((handler = Interlocked.CompareExchange(ref _handler, newHandler, seen)) != seen); } }
 
 
         private bool onConnected;

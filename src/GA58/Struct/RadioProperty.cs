@@ -94,7 +94,7 @@ namespace Norremex.GA58.Struct
         /// <summary>
         /// Only the Value fields are compared.
         /// </summary>
-        public bool Equals(Property p)
+        public bool Equals(RadioProperty p)
         {
             if (p == null) return false;
 

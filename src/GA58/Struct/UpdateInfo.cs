@@ -12,7 +12,7 @@ namespace Norremex.GA58.Struct
     public class UpdateInfo : INotifyPropertyChanged
     {
         private PropertyChangedEventHandler _handler;
-        public event PropertyChangedEventHandler PropertyChanged { add { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler; do { newHandler = (PropertyChangedEventHandler)System.Delegate.Combine(handler, value); } while (Interlocked.CompareExchange(ref _handler, newHandler, handler) != handler); } remove { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler; do { newHandler = (PropertyChangedEventHandler)System.Delegate.Remove(handler, value); } while (Interlocked.CompareExchange(ref _handler, newHandler, handler) != handler); } }
+        public event PropertyChangedEventHandler PropertyChanged { add { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler, seen; do { seen = handler; newHandler = (PropertyChangedEventHandler)System.Delegate.Combine(seen, value); } while ((handler = Interlocked.CompareExchange(ref _handler, newHandler, seen)) != seen); } remove { PropertyChangedEventHandler handler = _handler; PropertyChangedEventHandler newHandler, seen; do { seen = handler; newHandler = (PropertyChangedEventHandler)System.Delegate.Remove(seen, value); } while ((handler = Interlocked.CompareExchange(ref _handler, newHandler, seen)) != seen); } }
 
         private string onUpdating;
         private UpdateState     updateState;
