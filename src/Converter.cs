@@ -44,12 +44,12 @@ namespace Norremex
         public static ushort[] ByteArrayToUshortArray(byte[] bData)
         {
             // Likewise, 5 bytes give 2 values.
-            ushort[] fData = new ushort[bData.Length / 2];
-            for (int i = 0; i < fData.Length; i++)
+            ushort[] uData = new ushort[bData.Length / 2];
+            for (int i = 0; i < uData.Length; i++)
             {
-                fData[i] = BitConverter.ToUInt16(bData, i * 2);
+                uData[i] = BitConverter.ToUInt16(bData, i * 2);
             }
-            return fData;
+            return uData;
         }
     }
 }

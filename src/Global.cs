@@ -42,9 +42,9 @@ namespace Norremex
 
             //SHA1
             SHA1 Sha1 = new SHA1CryptoServiceProvider();
-            byte[] encryptedData = Sha1.ComputeHash(input);
+            byte[] hash = Sha1.ComputeHash(input);
 
-            EncryptedData = new byte[length.Length + Data.Length + encryptedData.Length];
+            EncryptedData = new byte[length.Length + Data.Length + hash.Length];
 
             //Header
             Array.Copy(length, 0, EncryptedData, 0, 4);
@@ -52,8 +52,8 @@ namespace Norremex
             //Rec Data
             Array.Copy(Data, 0, EncryptedData, 4, Data.Length);
 
-            //Encrypted Data
-            Array.Copy(encryptedData, 0, EncryptedData, Data.Length + 4, encryptedData.Length);
+            //Hash
+            Array.Copy(hash, 0, EncryptedData, Data.Length + 4, hash.Length);
 
             return EncryptedData;
         }
@@ -65,13 +65,13 @@ namespace Norremex
         static byte[] Decode(byte[] EncryptedData)
         {
             //Decrypt
-            int start = BitConverter.ToInt32(EncryptedData, 0);
-            byte[] rData = new byte[start];
-            Array.Copy(EncryptedData, 4, rData, 0, start);
+            int dataLength = BitConverter.ToInt32(EncryptedData, 0);
+            byte[] rData = new byte[dataLength];
+            Array.Copy(EncryptedData, 4, rData, 0, dataLength);
 
             // Everything after the length-prefixed payload is treated as the hash. Its length is
             // checked before its bytes are compared.
-            byte[] hashData = new byte[EncryptedData.Length - start - 4];
+            byte[] hashData = new byte[EncryptedData.Length - dataLength - 4];
             Array.Copy(EncryptedData, rData.Length + 4, hashData, 0, hashData.Length);
 
             byte[] input = new byte[rData.Length + 1];
@@ -79,13 +79,13 @@ namespace Norremex
             input[input.Length - 1] = 0x46;//F
 
             SHA1 Sha1 = new SHA1CryptoServiceProvider();
-            byte[] encryptedData = Sha1.ComputeHash(input);
+            byte[] hash = Sha1.ComputeHash(input);
 
             //Compared Byte[]
-            if (hashData.Length != encryptedData.Length) return null;
+            if (hashData.Length != hash.Length) return null;
 
             for (int i = 0; i < hashData.Length; i++)
-                if (hashData[i] != encryptedData[i]) return null;
+                if (hashData[i] != hash[i]) return null;
 
             return rData;
         }
@@ -93,12 +93,12 @@ namespace Norremex
         //Recovery
         public static byte[] BackupDatas(DataType dataType)
         {
-            byte[] aEncryptedData, ReturnData;
+            byte[] data, ReturnData;
 
             switch (dataType)
             {
                 case DataType.ParamData:
-                    aEncryptedData = Converter.FloatArrayToByteArray(Informations.GetAllParamDataValue());
+                    data = Converter.FloatArrayToByteArray(Informations.GetAllParamDataValue());
                     break;
 
                 default:
@@ -106,13 +106,13 @@ namespace Norremex
             }
 
             //該設備的類型
-            ReturnData = new byte[aEncryptedData.Length + 4];
+            ReturnData = new byte[data.Length + 4];
             ReturnData[0] = Informations.DeviceID;
             ReturnData[1] = (byte)Informations.SwVersion[0];
             ReturnData[2] = (byte)Informations.SwVersion[1];
             ReturnData[3] = (byte)dataType;
 
-            Array.Copy(aEncryptedData, 0, ReturnData, 4, aEncryptedData.Length);
+            Array.Copy(data, 0, ReturnData, 4, data.Length);
 
             return Encode(ReturnData);
         }
@@ -123,24 +123,24 @@ namespace Norremex
         /// </summary>
         public static FileRecoveryState RecoverDatas(DataType dataType, byte[] EncryptedData)
         {
-            byte[] aEncryptedData = Decode(EncryptedData);
+            byte[] decodedData = Decode(EncryptedData);
 
-            if (aEncryptedData == null)//檔案解密失敗
+            if (decodedData == null)//檔案解密失敗
                 return FileRecoveryState.FileFormatFailed;
 
-            if (aEncryptedData[0] != Informations.DeviceID)
+            if (decodedData[0] != Informations.DeviceID)
                 return FileRecoveryState.UnSupportedDevice;
 
             // Only the first two version parts must match, so files from a different third part
             // are still accepted.
-            if (aEncryptedData[1] != (byte)Informations.SwVersion[0] || aEncryptedData[2] != (byte)Informations.SwVersion[1])
+            if (decodedData[1] != (byte)Informations.SwVersion[0] || decodedData[2] != (byte)Informations.SwVersion[1])
                 return FileRecoveryState.UnSupportedVersion;
 
-            if (aEncryptedData[3] != (byte)dataType)
+            if (decodedData[3] != (byte)dataType)
                 return FileRecoveryState.DataTypeFailed;
 
-            byte[] rData = new byte[aEncryptedData.Length - 4];
-            Array.Copy(aEncryptedData, 4, rData, 0, aEncryptedData.Length - 4);
+            byte[] rData = new byte[decodedData.Length - 4];
+            Array.Copy(decodedData, 4, rData, 0, decodedData.Length - 4);
 
             switch (dataType)
             {

@@ -64,15 +64,15 @@ namespace Norremex
             }
             // One file per day, at FilePath\yyyy\MM\yyyy-MM-dd.txt. Missing folders are created
             // first.
-            string str = FilePath + string.Format(@"\{0:yyyy}\{0:MM}\{0:yyyy-MM-dd}.txt", DateTime.Now);
-            FileInfo info = new FileInfo(str);
+            string path = FilePath + string.Format(@"\{0:yyyy}\{0:MM}\{0:yyyy-MM-dd}.txt", DateTime.Now);
+            FileInfo info = new FileInfo(path);
             if (!info.Directory.Exists)
             {
                 info.Directory.Create();
             }
-            string str2 = string.Format("{0:yyyy/MM/dd HH:mm:ss} {1}", DateTime.Now, message) + Environment.NewLine;
+            string line = string.Format("{0:yyyy/MM/dd HH:mm:ss} {1}", DateTime.Now, message) + Environment.NewLine;
             // Appends UTF-16 text, opening and closing the file on every call.
-            File.AppendAllText(str, str2, Encoding.Unicode);
+            File.AppendAllText(path, line, Encoding.Unicode);
         }
     }
 }

@@ -24,8 +24,6 @@ namespace Norremex.Converters
 
         public ToVersionConverter(string preText, int n)
         {
-            this.preText = "";
-            this.n = 2;
             this.preText = preText;
             this.n = n;
         }
@@ -37,15 +35,15 @@ namespace Norremex.Converters
                 Norremex.Log.ToConsole(LogMsgType.Warning, "Norremex.Converters.ToVersionConverter: Error values type");
                 return "N/A";
             }
-            int[] numArray = (int[])value;
+            int[] version = (int[])value;
             // Needs at least two elements, or three when n is 3, otherwise
             // IndexOutOfRangeException is thrown. Example: {1, 0, 19} with n = 3 gives "1.0.19".
-            string str = this.preText + numArray[0] + "." + numArray[1];
+            string text = this.preText + version[0] + "." + version[1];
             if (this.n == 3)
             {
-                str = str + "." + numArray[2];
+                text = text + "." + version[2];
             }
-            return str;
+            return text;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

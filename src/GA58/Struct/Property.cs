@@ -22,27 +22,27 @@ namespace Norremex.GA58.Struct
         {
             add
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler propertyChangedEvent = this.PropertyChangedEvent;
+                PropertyChangedEventHandler seen;
+                PropertyChangedEventHandler handler = this.PropertyChangedEvent;
                 do
                 {
-                    handler2 = propertyChangedEvent;
-                    PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Combine(handler2, value);
-                    propertyChangedEvent = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.PropertyChangedEvent, handler3, handler2);
+                    seen = handler;
+                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler) Delegate.Combine(seen, value);
+                    handler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.PropertyChangedEvent, newHandler, seen);
                 }
-                while (propertyChangedEvent != handler2);
+                while (handler != seen);
             }
             remove
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler propertyChangedEvent = this.PropertyChangedEvent;
+                PropertyChangedEventHandler seen;
+                PropertyChangedEventHandler handler = this.PropertyChangedEvent;
                 do
                 {
-                    handler2 = propertyChangedEvent;
-                    PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler) Delegate.Remove(handler2, value);
-                    propertyChangedEvent = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.PropertyChangedEvent, handler3, handler2);
+                    seen = handler;
+                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler) Delegate.Remove(seen, value);
+                    handler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.PropertyChangedEvent, newHandler, seen);
                 }
-                while (propertyChangedEvent != handler2);
+                while (handler != seen);
             }
         }
 
