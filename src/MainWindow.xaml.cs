@@ -273,9 +273,9 @@ namespace Norremex.GA58.Updater
             Global.UpdateInfo.UpdateState = UpdateState.Updating;
 
             //***** init *****
-            Uri UpdateProgramUri = new Uri(string.Format("/GA58 App V1.0.19 FW V1.2.2 Release_160526.bin"), UriKind.Relative);
+            Uri UpdateProgramUri = new Uri("/GA58 App V1.0.19 FW V1.2.2 Release_160526.bin", UriKind.Relative);
             // The firmware image must be a WPF resource with exactly this name.
-            UnmanagedMemoryStream sourceStream = (UnmanagedMemoryStream)Application.GetResourceStream(UpdateProgramUri).Stream;
+            Stream sourceStream = Application.GetResourceStream(UpdateProgramUri).Stream;
 
             int length = (int)sourceStream.Length;
             //*****************
@@ -343,7 +343,7 @@ namespace Norremex.GA58.Updater
             {
                 // The last read can be shorter than sendLen, so only the bytes actually read are
                 // sent.
-                int read = sourceStream.Read(bin, 0, (int)sendLen);
+                int read = sourceStream.Read(bin, 0, sendLen);
 
                 if (!Global.commProcess.SendBinary(bin, 0, read))
                 {

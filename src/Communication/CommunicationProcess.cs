@@ -204,7 +204,7 @@ namespace Norremex.Communication
 
             byte[] norremex_HashSourceDate = new byte[SourceDate.Length + 1];
             Array.Copy(SourceDate, norremex_HashSourceDate, SourceDate.Length);
-            norremex_HashSourceDate[norremex_HashSourceDate.Length - 1] = (byte)70;
+            norremex_HashSourceDate[norremex_HashSourceDate.Length - 1] = 70;
 
             System.Security.Cryptography.SHA1 norremex_sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider();
             byte[] norremex_HashValue = norremex_sha1.ComputeHash(norremex_HashSourceDate);
@@ -230,7 +230,7 @@ namespace Norremex.Communication
             
             byte[] norremex_HashData = new byte[norremex_Data.Length + 1];
             Array.Copy(norremex_Data, norremex_HashData, norremex_Data.Length);
-            norremex_HashData[norremex_HashData.Length - 1] = (byte)70;
+            norremex_HashData[norremex_HashData.Length - 1] = 70;
             
             System.Security.Cryptography.SHA1 norremex_sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider();
             byte[] norremex_HashValue2 = norremex_sha1.ComputeHash(norremex_HashData);
@@ -256,7 +256,7 @@ namespace Norremex.Communication
                 Log.ToConsole(LogMsgType.Error, "Return Data Length Failed : " + norremex_data.Length + " ; at Norremex.GA58.CommunicationProcess.AskParameters");
                 return false;
             }
-            return Global.Informations.SetAllParamDataValue(Converter.ByteArrayToFloatArray(norremex_data));
+            return Global.Informations.SetAllParamDataValue(norremex_values);
         }
 
         public bool UpdateAllParamData()

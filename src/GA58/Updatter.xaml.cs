@@ -21,11 +21,7 @@ namespace Norremex.GA58
 
             System.Uri resourceLocater = new System.Uri("/GA58 Firmware Updater;component/app.xaml", System.UriKind.Relative);
 
-            #line 1 "..\..\GA58 Firmware Updater.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);
-
-            #line default
-            #line hidden
         }
 
 
