@@ -15,10 +15,10 @@ namespace Norremex.Communication
 
         private readonly Command command;
         /// <summary>
-        /// Running XOR over every received byte, seeded with 0x3F. A complete packet is valid only
-        /// if it ends equal to Communicator.Checksum.
+        /// Running XOR over every received byte, seeded with the header byte so that the header
+        /// cancels out. A complete packet is valid only if it ends equal to Communicator.Checksum.
         /// </summary>
-        private byte checksum = 0x3F;
+        private byte checksum = Communicator.Header;
 
         private int dataLength;
         private byte[] data;

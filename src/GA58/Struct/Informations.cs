@@ -231,7 +231,7 @@ namespace Norremex.GA58.Struct
         {
             get
             {
-                return 75;
+                return (int)Param.Length;
             }
         }
 
@@ -239,7 +239,7 @@ namespace Norremex.GA58.Struct
         {
             get
             {
-                return 15;
+                return (int)Radio.Length;
             }
         }
 
@@ -247,7 +247,7 @@ namespace Norremex.GA58.Struct
         {
             get
             {
-                return 6;
+                return (int)RadioCalibrate.Length;
             }
         }
 
